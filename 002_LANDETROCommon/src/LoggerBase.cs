@@ -102,6 +102,7 @@ namespace LANDETRO.Common
         [Conditional("DEBUG")]
         public virtual void Debug(string format, params object[] args)
         {
+            LogManager.Debug(category, "{0}", string.Format(CultureInfo.InvariantCulture, format, args));
         }
 
         /// <summary>

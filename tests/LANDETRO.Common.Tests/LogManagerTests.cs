@@ -61,6 +61,18 @@ namespace LANDETRO.Common.Tests
         }
 
         [Fact]
+        public void DebugEntriesAreWrittenInADebugBuild()
+        {
+            using (var trace = new TraceCapture())
+            {
+                LogManager.Debug("App", "{0}", 1);
+                LogManager.GetLogger("Ui").Debug("{0}", "{e}");
+
+                Assert.Equal(new[] { "App: Debug: 1", "Ui: Debug: {e}" }, trace.Lines);
+            }
+        }
+
+        [Fact]
         public void VerboseEntriesAreDroppedWhileTheGlobalSwitchIsOff()
         {
             using (var trace = new TraceCapture())
