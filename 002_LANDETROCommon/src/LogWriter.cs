@@ -91,7 +91,7 @@ namespace LANDETRO.Common
 
                     if (newFile)
                     {
-                        WriteLineImpl(_logHandle, LogFileHeader);
+                        WriteImpl(_logHandle, LogFileHeader);
                     }
                 }
 
