@@ -75,8 +75,9 @@ namespace LANDETRO.Common.WPF.Localization {
                         continue;
                     }
 
-                    // Skip the leading byte of the stored string data.
-                    var result = Encoding.UTF8.GetString(resourceResultValue, 1, resourceResultValue.Length - 1);
+                    // The stored string data starts with its length as a 7-bit encoded integer,
+                    // one byte or more.
+                    var result = new BinaryReader(new MemoryStream(resourceResultValue), Encoding.UTF8).ReadString();
                     _cache[key] = result;
                     return result;
                 }

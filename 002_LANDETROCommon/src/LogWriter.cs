@@ -70,86 +70,88 @@ namespace LANDETRO.Common
         private SafeFileHandle GetLogHandle()
         {
             long fileSize;
-            // Fast path: the lock is taken only on first open or when the file is too large;
+            // Fast path: the lock is taken only while the file is not open or when it is too large;
             // otherwise the handle is used without locking.
-            if (_logHandle == null || (_maxFileSize >= 0 && NativeMethods.GetFileSizeEx(_logHandle, out fileSize) && fileSize > _maxFileSize))
+            if (_logHandle == null || _logHandle.IsInvalid || (_maxFileSize >= 0 && NativeMethods.GetFileSizeEx(_logHandle, out fileSize) && fileSize > _maxFileSize))
             {
                 _lock.WaitOne();
-
-                // if initial opening
-                if (_logHandle == null)
+                try
                 {
-                    string filePath = Path.Combine(_directory, _name + ".log");
-                    // Checked before the open, because OpenAlways creates the file and the header
-                    // must go only into a new file.
-                    bool newFile = !File.Exists(filePath);
-
-                    // Append-only access makes every write go to the current end of file, even if
-                    // another process appends or truncates in between. Read and write sharing
-                    // allow other writers and readers.
-                    _logHandle = NativeMethods.CreateFile(filePath, EFileAccess.FileAppendData, EFileShare.Read | EFileShare.Write, IntPtr.Zero, ECreationDisposition.OpenAlways, (EFileAttributes)0, IntPtr.Zero);
-
-                    if (newFile)
+                    // if initial opening, or a retry after a failed one
+                    if (_logHandle == null || _logHandle.IsInvalid)
                     {
-                        WriteImpl(_logHandle, LogFileHeader);
-                    }
-                }
+                        string filePath = Path.Combine(_directory, _name + ".log");
+                        // Checked before the open, because OpenAlways creates the file and the header
+                        // must go only into a new file.
+                        bool newFile = !File.Exists(filePath);
 
-                // if rolling it is required
-                if (_maxFileSize >= 0 && NativeMethods.GetFileSizeEx(_logHandle, out fileSize) && fileSize > _maxFileSize)
-                {
-                    // With a backup count of 3, the files are name.bak, name1.bak and name2.bak,
-                    // and name2.bak is the one deleted.
-                    int lastIndex = _maxBackupCount - 1;
+                        // Append-only access makes every write go to the current end of file, even if
+                        // another process appends or truncates in between. Read and write sharing
+                        // allow other writers and readers.
+                        _logHandle = NativeMethods.CreateFile(filePath, EFileAccess.FileAppendData, EFileShare.Read | EFileShare.Write, IntPtr.Zero, ECreationDisposition.OpenAlways, (EFileAttributes)0, IntPtr.Zero);
 
-                    // rename existing backups: name3.bak -> name4.bak
-                    for (int i = lastIndex; i >= 0; i--)
-                    {
-                        string oldFileName = GetBackupFileName(i);
-                        if (i == lastIndex) // oldest file to be removed
+                        if (newFile)
                         {
-                            if (File.Exists(oldFileName))
+                            WriteImpl(_logHandle, LogFileHeader);
+                        }
+                    }
+
+                    // if rolling it is required
+                    if (_maxFileSize >= 0 && NativeMethods.GetFileSizeEx(_logHandle, out fileSize) && fileSize > _maxFileSize)
+                    {
+                        // With a backup count of 3, the files are name.bak, name1.bak and name2.bak,
+                        // and name2.bak is the one deleted.
+                        int lastIndex = _maxBackupCount - 1;
+
+                        // rename existing backups: name3.bak -> name4.bak
+                        for (int i = lastIndex; i >= 0; i--)
+                        {
+                            string oldFileName = GetBackupFileName(i);
+                            if (i == lastIndex) // oldest file to be removed
                             {
-                                File.Delete(oldFileName);
+                                if (File.Exists(oldFileName))
+                                {
+                                    File.Delete(oldFileName);
+                                }
+                            }
+                            else if (File.Exists(oldFileName))
+                            {
+                                // Walks from the oldest down so that each move lands on a name that is
+                                // already free.
+                                File.Move(oldFileName, GetBackupFileName(i + 1));
                             }
                         }
-                        else if (File.Exists(oldFileName))
+
+                        // copy the log file, specifically circumventing FileShare.DELETE so any reader doesn't block the writer 
+                        // name.log -> name.bak
+                        string path = Path.Combine(_directory, _name + ".log");
+                        // Copy rather than move keeps the path and the open append handles valid, so
+                        // no handle has to be reopened.
+                        File.Copy(path, GetBackupFileName(0), true);
+
+                        // recreate file so the filesize() becomes zero
+                        SafeFileHandle truncateHandle = NativeMethods.CreateFile(path, 
+                                                            EFileAccess.GenericWrite, 
+                                                            EFileShare.Read | EFileShare.Write,
+                                                            IntPtr.Zero, 
+                                                            ECreationDisposition.TruncateExisting, 
+                                                            (EFileAttributes)0, 
+                                                            IntPtr.Zero);
+
+                        // write a log header to it
+                        using (StreamWriter writer = new StreamWriter(new FileStream(truncateHandle, FileAccess.ReadWrite)))
                         {
-                            // Walks from the oldest down so that each move lands on a name that is
-                            // already free.
-                            File.Move(oldFileName, GetBackupFileName(i + 1));
+                            // StreamWriter.WriteLine adds its own line break, so the header's trailing
+                            // break is trimmed first.
+                            writer.WriteLine(LogFileHeader.TrimEnd(new char[] { '\r', '\n' })); // cut off, so to not add an extra empty line at the top
+                            writer.Flush();
                         }
                     }
-
-                    // copy the log file, specifically circumventing FileShare.DELETE so any reader doesn't block the writer 
-                    // name.log -> name.bak
-                    string path = Path.Combine(_directory, _name + ".log");
-                    // Copy rather than move keeps the path and the open append handles valid, so
-                    // no handle has to be reopened.
-                    File.Copy(path, GetBackupFileName(0), true);
-
-                    // recreate file so the filesize() becomes zero
-                    SafeFileHandle truncateHandle = NativeMethods.CreateFile(path, 
-                                                        EFileAccess.GenericWrite, 
-                                                        EFileShare.Read | EFileShare.Write,
-                                                        IntPtr.Zero, 
-                                                        ECreationDisposition.TruncateExisting, 
-                                                        (EFileAttributes)0, 
-                                                        IntPtr.Zero);
-
-                    // write a log header to it
-                    using (StreamWriter writer = new StreamWriter(new FileStream(truncateHandle, FileAccess.ReadWrite)))
-                    {
-                        // StreamWriter.WriteLine adds its own line break, so the header's trailing
-                        // break is trimmed first.
-                        writer.WriteLine(LogFileHeader.TrimEnd(new char[] { '\r', '\n' })); // cut off, so to not add an extra empty line at the top
-                        writer.Flush();
-                    }
                 }
-
-                // Not in a finally block, so an exception while rolling leaves the mutex held
-                // until this thread ends.
-                _lock.ReleaseMutex();
+                finally
+                {
+                    _lock.ReleaseMutex();
+                }
             }
 
             return _logHandle;
@@ -167,12 +169,13 @@ namespace LANDETRO.Common
                 uint wasWritten = 0;
                 // A failure or a zero-byte write ends the loop, and the rest of the text is
                 // dropped without notice.
-                if (!NativeMethods.WriteFile(handle, bytes, (uint)bytes.Length, out wasWritten, IntPtr.Zero) || wasWritten == 0)
+                if (!NativeMethods.WriteFile(handle, bytes, toWrite, out wasWritten, IntPtr.Zero) || wasWritten == 0)
                 {
                     break;
                 }
 
                 toWrite -= wasWritten;
+                Array.Copy(bytes, (int)wasWritten, bytes, 0, (int)toWrite);
             }
         }
 

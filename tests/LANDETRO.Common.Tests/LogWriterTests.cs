@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace LANDETRO.Common.Tests
@@ -37,6 +38,45 @@ namespace LANDETRO.Common.Tests
             finally
             {
                 Trace.Listeners.Remove(listener);
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void AFailedOpenIsRetriedOnTheNextWrite()
+        {
+            string directory = "LogWriterTest" + Guid.NewGuid().ToString("N");
+            var writer = new LogWriter(directory, "Test", -1, 0);
+            writer.WriteLine("lost");
+            Directory.CreateDirectory(directory);
+            try
+            {
+                writer.WriteLine("kept");
+                Assert.Equal(new[] { Header, "kept" }, File.ReadAllLines(Path.Combine(directory, "Test.log")));
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void AFailedRollReleasesTheLockForOtherThreads()
+        {
+            string directory = "LogWriterTest" + Guid.NewGuid().ToString("N");
+            // A folder in the place of the backup makes the copy fail.
+            string backup = Directory.CreateDirectory(Path.Combine(directory, "Test.bak")).FullName;
+            var writer = new LogWriter(directory, "Test", 0, 1);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => writer.WriteLine("entry 1"));
+                Directory.Delete(backup);
+
+                Assert.True(Task.Run(() => writer.WriteLine("entry 2")).Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(new[] { Header, "entry 2" }, File.ReadAllLines(Path.Combine(directory, "Test.log")));
+            }
+            finally
+            {
                 Directory.Delete(directory, true);
             }
         }
