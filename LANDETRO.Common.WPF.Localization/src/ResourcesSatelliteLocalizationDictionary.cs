@@ -117,12 +117,12 @@ namespace LANDETRO.Common.WPF.Localization {
                 throw new Exception("Unable to determine available localizations automatically.");
             }
 
-            var directories = from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
-                              where Directory.Exists(Path.Combine(location, culture.Name))
-                              where !culture.Equals(CultureInfo.InvariantCulture)
-                              select culture;
+            var cultures = from culture in CultureInfo.GetCultures(CultureTypes.AllCultures)
+                           where Directory.Exists(Path.Combine(location, culture.Name))
+                           where !culture.Equals(CultureInfo.InvariantCulture)
+                           select culture;
             // ToList runs the directory scan once, now, instead of on each enumeration.
-            return directories.Select(culture => new ResourcesSatelliteLocalizationDictionary {
+            return cultures.Select(culture => new ResourcesSatelliteLocalizationDictionary {
                 UiAssembly = uiAssembly,
                 Culture = culture
             }).ToList();

@@ -35,10 +35,10 @@ namespace LANDETRO.Common
                 object[] attr = Assembly.GetExecutingAssembly().GetCustomAttributes(typeof(LoggerAttribute), false);
                 if (attr.Length > 0)
                 {
-                    LoggerAttribute log = attr[0] as LoggerAttribute;
+                    LoggerAttribute attribute = attr[0] as LoggerAttribute;
                     // If the attributed type does not derive from LoggerBase, the cast yields null
                     // and GetLogger returns null for every category.
-                    DefaultLoggerFactory = category => Activator.CreateInstance(log.Logger, category) as LoggerBase;
+                    DefaultLoggerFactory = category => Activator.CreateInstance(attribute.Logger, category) as LoggerBase;
                 }
                 else
                 {
