@@ -62,8 +62,7 @@ namespace LANDETRO.Common.WPF.Localization {
                     // In case we cannot find a dictionary for the correct culture
                     // try loading the first dictionary.
                     if (DictionaryCache.Any()) {
-                        var pair = DictionaryCache.First();
-                        _currentDictionary = pair.Value;
+                        _currentDictionary = DictionaryCache.First().Value;
                         return _currentDictionary;
                     }
                     return null;

@@ -51,14 +51,12 @@ namespace LANDETRO.Common
         #region Public Methods
         public override void Write(string value)
         {
-            SafeFileHandle handle = GetLogHandle();
-            WriteImpl(handle, value);
+            WriteImpl(GetLogHandle(), value);
         }
 
         public override void WriteLine(string value)
         {
-            SafeFileHandle handle = GetLogHandle();
-            WriteLineImpl(handle, value);
+            WriteLineImpl(GetLogHandle(), value);
         }
         #endregion
 
