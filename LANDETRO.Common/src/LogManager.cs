@@ -101,7 +101,7 @@ namespace LANDETRO.Common
         }
         #endregion
 
-        #region Public sttic methods
+        #region Public static methods
 
         /// <summary>
         /// Creates a new logger for the specified category.

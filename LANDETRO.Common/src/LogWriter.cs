@@ -7,7 +7,7 @@ using Microsoft.Win32.SafeHandles;
 namespace LANDETRO.Common
 {
     /// <summary>
-    /// Provides a <see cref="TextWriter"/> with safe file rolling perfomed by the class itself.
+    /// Provides a <see cref="TextWriter"/> with safe file rolling performed by the class itself.
     /// </summary>
     public class LogWriter : TextWriter
     {
@@ -18,7 +18,7 @@ namespace LANDETRO.Common
         /// <param name="directory">Directory where the log files will be created and maintained.</param>
         /// <param name="name">The prefix for the file names created.</param>
         /// <param name="maxFileSize">The maximum size allowed per file in bytes.  If set to -1 no rolling will occur.</param>
-        /// <param name="maxBackupCount">The number of file to keep when rolling, being backupCcount >= 0.</param>
+        /// <param name="maxBackupCount">The number of file to keep when rolling, being maxBackupCount >= 0.</param>
         /// </summary>
         public LogWriter(string directory, string name, long maxFileSize, int maxBackupCount)
         {
@@ -161,7 +161,7 @@ namespace LANDETRO.Common
             byte[] bytes = _encoding.GetBytes(value);
             uint toWrite = (uint)bytes.Length;
 
-            // make sure *all* bytes a written to the file
+            // make sure *all* bytes are written to the file
             while (toWrite > 0)
             {
                 uint wasWritten = 0;

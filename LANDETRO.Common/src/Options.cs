@@ -9,7 +9,7 @@ namespace LANDETRO.Common
     public enum EFileAccess : uint
     {
         //
-        // Standart Section
+        // Standard Section
         //
 
         AccessSystemSecurity = 0x1000000,   // AccessSystemAcl access type
